@@ -98,9 +98,7 @@ namespace Eco.Persistence.Dbx.Oracle
 		/// </summary>
 		public Type ValueType()
 		{	
-			// This reports byte[] as the value type even though ValueToParameter and ColumnToValue
-			// work with strings.
-			return typeof(byte[]);
+			return typeof(string);
 		}
 
 		/// <summary>
@@ -174,8 +172,7 @@ namespace Eco.Persistence.Dbx.Oracle
 		/// </summary>
 		public Type ValueType()
 		{	
-			// This reports byte[] as the value type even though the mapped values are strings.
-			return typeof(byte[]);
+			return typeof(string);
 		}
 
 		/// <summary>

@@ -44,7 +44,12 @@ namespace Eco.Persistence.Dbx.Sybase
 		/// </summary>
 		public void ValueToParameter(object value, IDataParameter parameter)
 		{
-			// No DbType or DBX type codes are set here; only the value or DBNull is written.
+			EnsureType(value, typeof(byte[]));
+			// The DbType and the DBX blob codes are set before the value, so a null value is also
+			// sent as a binary blob.
+			parameter.DbType = DbType.Binary;
+			((TAdoDbxParameter) parameter).DbxDataType = DbxParameterTypes.Blob;
+			((TAdoDbxParameter) parameter).DbxSubType = DbxParameterTypes.BinarySubType;
 			if(value == null)
 				parameter.Value = DBNull.Value;
 			else
@@ -66,7 +71,9 @@ namespace Eco.Persistence.Dbx.Sybase
 		/// </summary>
 		public override object ColumnToValue(object columnValue)
 		{
-			// No type check is done here; any non-DBNull value is returned unchanged.
+			// The column is expected as a byte array, or DBNull for a null.
+			EnsureType(columnValue, typeof(byte[]));
+
 			if(DBNull.Value.Equals(columnValue))
 				return null;
 			else
