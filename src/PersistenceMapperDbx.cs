@@ -122,9 +122,7 @@ namespace Eco.Persistence
 				DatabaseEngineInitializer.AttributeMapperList.Add( new MapperDefinition(DataBaseEngine.OdbcOracle, typeof(byte[]).FullName, typeof(Eco.Persistence.Dbx.Oracle.ByteArrayAsBlob)));
 			    DatabaseEngineInitializer.AttributeMapperList.Add(new MapperDefinition(DataBaseEngine.OdbcOracle, "StringAsClob", typeof(Eco.Persistence.Dbx.Oracle.StringAsClob)));
 
-			    // This entry registers the DBCLOB mapper from the Db2 namespace under the
-			    // OdbcOracle engine.
-			    DatabaseEngineInitializer.AttributeMapperList.Add(new MapperDefinition(DataBaseEngine.OdbcOracle, "StringAsDBClob", typeof(Eco.Persistence.Dbx.Db2.StringAsDbClob)));
+			    DatabaseEngineInitializer.AttributeMapperList.Add(new MapperDefinition(DataBaseEngine.Db2, "StringAsDBClob", typeof(Eco.Persistence.Dbx.Db2.StringAsDbClob)));
 			}
 			// The flag is set after the block, so a second call skips the whole list.
 			attributeMappersRegistered = true;

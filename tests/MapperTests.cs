@@ -60,7 +60,7 @@ namespace Eco.Persistence.Dbx.Tests
 			Assert.Equal(typeof(Dbx.Sybase.ByteArrayAsImage), byKey["Sybase System.Byte[]"]);
 			Assert.Equal(typeof(Dbx.Oracle.StringAsClob), byKey["Oracle StringAsText"]);
 			Assert.Equal(typeof(Dbx.Oracle.StringAsNClob), byKey["OracleUnicode StringAsText"]);
-			Assert.Equal(typeof(Dbx.Db2.StringAsDbClob), byKey["OdbcOracle StringAsDBClob"]);
+			Assert.Equal(typeof(Dbx.Db2.StringAsDbClob), byKey["Db2 StringAsDBClob"]);
 			Assert.Equal(typeof(Dbx.MySql.StringAsLongText), byKey["MySql StringAsText"]);
 			Assert.Equal(typeof(Dbx.Blackfish.ByteArrayAsDbxVarBinary), byKey["Blackfish System.Byte[]"]);
 		}

@@ -26,6 +26,7 @@ namespace Eco.Persistence.Configuration
 		OracleUnicode,
 		OdbcOracle,
 		MySql,
+		Db2,
 		Blackfish
 	}
 
