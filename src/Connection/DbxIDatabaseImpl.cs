@@ -44,10 +44,7 @@ namespace Eco.Persistence.Connection
 			foreach(DataRow row in table.Rows)
 			{
 				if((string)row["TableType"] != "SYSTEM TABLE")
-				{
-					string tableName = (string)row["TableName"];
-					result.Add(tableName);
-				}
+					result.Add((string)row["TableName"]);
 			}
 			return result;
 		}
