@@ -19,7 +19,6 @@ namespace Eco.Persistence.Dbx.Sybase
 		/// </summary>
 		public Type ValueType()
 		{	
-			// The length argument is not used; every byte array maps to IMAGE.
 			return typeof(byte[]);
 		}
 
@@ -28,6 +27,7 @@ namespace Eco.Persistence.Dbx.Sybase
 		/// </summary>
 		public string ColumnType(int length) 
 		{
+			// The length argument is not used; every byte array maps to IMAGE.
 			return "IMAGE";
 		}
 
